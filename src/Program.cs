@@ -107,7 +107,8 @@ namespace RemEmptyFolders
                 }
                 catch (Exception e)
                 {
-                    OutputLine(e.Message);
+                    // The report file is not open, so the message goes to the console alone.
+                    Console.WriteLine(e.Message);
                     Environment.Exit(-1);               
                 }
             }

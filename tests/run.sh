@@ -30,5 +30,9 @@ tree; run; none=$rc$out; run "$t/x" -r
 [ "$none" = "255$out" ] && [ $rc = 255 ] && grep -q '^Incorrect command line parameters' <<<"$out" && whole
 ok "a wrong argument count prints the usage and exits 255"
 
+tree; run "$t/x" -r "$t/no/such/r.txt"
+[ $rc = 255 ] && grep -q "$t/no/such/r.txt" <<<"$out" && ! grep -q 'Unhandled exception' <<<"$out" && whole
+ok "a report file that cannot be created exits 255 cleanly"
+
 echo "$pass passed, $fail failed"
 [ $fail = 0 ]
