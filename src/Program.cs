@@ -41,36 +41,44 @@ namespace RemEmptyFolders
             {
                 dir = d;
                 totFolders++;
-                // Subfolders are counted first so files are listed only for leaf folders; a folder
-                // with any subfolder is never treated as empty.
-                numDirs = Directory.GetDirectories(d).Count();             
-                if (numDirs == 0) 
+                try
                 {
-                    numFiles = Directory.GetFiles(d).Count();
-                    if (numFiles == 0)
+                    // Subfolders are counted first so files are listed only for leaf folders; a folder
+                    // with any subfolder is never treated as empty.
+                    numDirs = Directory.GetDirectories(d).Count();             
+                    if (numDirs == 0) 
                     {
-                        OutputLine("Empty folder: " + d);
-                        numFolders++;
-                        if (!ReportMode) 
+                        numFiles = Directory.GetFiles(d).Count();
+                        if (numFiles == 0)
                         {
-                            try
+                            OutputLine("Empty folder: " + d);
+                            numFolders++;
+                            if (!ReportMode) 
                             {
-                                // Non-recursive delete throws if the folder gained content since
-                                // the checks; the message is logged and the scan continues.
-                                Directory.Delete(d, false);
-                            }
-                            catch (Exception expt)
-                            {
-                                OutputLine(expt.Message);
-                            }
+                                try
+                                {
+                                    // Non-recursive delete throws if the folder gained content since
+                                    // the checks; the message is logged and the scan continues.
+                                    Directory.Delete(d, false);
+                                }
+                                catch (Exception expt)
+                                {
+                                    OutputLine(expt.Message);
+                                }
                        
-                        }
-                    }     
+                            }
+                        }     
+                    }
+                    // Exists is needed because d may have been deleted just above; recursing into a
+                    // removed folder would throw. Only d's subfolders are searched, so a parent
+                    // emptied by these deletions is not removed in this run.
+                    if (Directory.Exists(dir)) DirSearch(dir);    
                 }
-                // Exists is needed because d may have been deleted just above; recursing into a
-                // removed folder would throw. Only d's subfolders are searched, so a parent
-                // emptied by these deletions is not removed in this run.
-                if (Directory.Exists(dir)) DirSearch(dir);    
+                catch (Exception expt)
+                {
+                    // A folder that cannot be listed is logged and skipped, and the scan continues.
+                    OutputLine(expt.Message);
+                }
             }
         }
 

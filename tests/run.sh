@@ -22,6 +22,13 @@ tree; run "$t/x" -r "$t/r.txt"
   && [ "$(iconv -f UTF-16LE -t UTF-8 "$t/r.txt")" = "$out" ]
 ok "report mode deletes nothing and writes the console lines as UTF-16"
 
+# As root only a dropped capability keeps a folder with no permissions from being listed.
+tree; mkdir -p "$t/x/locked/in"; chmod 000 "$t/x/locked"
+out=$(setpriv --bounding-set=-dac_override,-dac_read_search dotnet "$t/bin/RemEmptyFolders.dll" "$t/x" -r "$t/r3.txt" 2>&1); rc=$?
+[ $rc = 0 ] && whole && grep -qx "Access to the path '$t/x/locked' is denied." <<<"$out" \
+  && grep -qx 'Number of Empty folders: 4' <<<"$out" && [ "$(iconv -f UTF-16LE -t UTF-8 "$t/r3.txt")" = "$out" ]
+ok "a folder that cannot be listed is logged and the scan goes on"
+
 tree; run "$t/x" -x "$t/r2.txt"
 [ $rc = 0 ] && [ ! -e "$t/x/a" ] && [ ! -e "$t/r2.txt" ]
 ok "a second argument other than -r means delete mode"
