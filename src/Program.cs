@@ -33,13 +33,11 @@ namespace RemEmptyFolders
         
         static void DirSearch(string sDir)
         {
-            string dir;
             int numDirs;
             int numFiles;
                       
             foreach (string d in Directory.GetDirectories(sDir))
             {
-                dir = d;
                 totFolders++;
                 try
                 {
@@ -72,7 +70,7 @@ namespace RemEmptyFolders
                     // Exists is needed because d may have been deleted just above; recursing into a
                     // removed folder would throw. Only d's subfolders are searched, so a parent
                     // emptied by these deletions is not removed in this run.
-                    if (Directory.Exists(dir)) DirSearch(dir);    
+                    if (Directory.Exists(d)) DirSearch(d);    
                 }
                 catch (Exception expt)
                 {
